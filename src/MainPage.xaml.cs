@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO.IsolatedStorage;
-using Microsoft.Phone.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;

@@ -1,0 +1,16 @@
+// Stands in for WinRT's Windows.Foundation.Size.
+namespace Windows.Foundation
+{
+    public struct Size
+    {
+        public Size(double width, double height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public double Width { get; set; }
+
+        public double Height { get; set; }
+    }
+}
