@@ -93,13 +93,12 @@ namespace BADLAND
             {
                 try
                 {
-                    addPurchase(key);
+                    return addPurchase(key);
                 }
                 catch (Exception e)
                 {
                     return false;
                 }
-                return true;
             }
             else
                 return false;
