@@ -143,10 +143,16 @@ namespace BADLAND
 
         public bool MsgBox_YesNoReturn(string caption, string content)
         {
-            // MessageBox.Show is called directly on the caller's thread, unlike the
-            // dispatcher-marshalled methods above. Only OK and Cancel buttons are offered, so OK
-            // is the only possible "yes".
-            MessageBoxResult result = MessageBox.Show(content, caption, MessageBoxButton.OKCancel);
+            // MessageBox.Show may only run on the UI thread, so it is marshalled like the methods
+            // above. Only OK and Cancel buttons are offered, so OK is the only possible "yes".
+            var waitHandle = new AutoResetEvent(false);
+            MessageBoxResult result = MessageBoxResult.Cancel;
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                result = MessageBox.Show(content, caption, MessageBoxButton.OKCancel);
+                waitHandle.Set();
+            });
+            waitHandle.WaitOne();
             if (result == MessageBoxResult.OK || result == MessageBoxResult.Yes)
                 return true;
             else
@@ -224,14 +230,14 @@ namespace BADLAND
             {
                 m_d3dInterop = new Direct3DInterop();
 
-                m_d3dInterop.WindowBounds = new Size(
+                m_d3dInterop.WindowBounds = new Windows.Foundation.Size(
                     (float)DrawingSurface.ActualWidth,
                     (float)DrawingSurface.ActualHeight
                     );
 
                 // ScaleFactor is a percentage. Example: 480 logical pixels at 160 gives
                 // floor(480*1.6+0.5)=768 physical pixels.
-                m_d3dInterop.NativeResolution = new Size(
+                m_d3dInterop.NativeResolution = new Windows.Foundation.Size(
                     (float)Math.Floor(DrawingSurface.ActualWidth * Application.Current.Host.Content.ScaleFactor / 100.0f + 0.5f),
                     (float)Math.Floor(DrawingSurface.ActualHeight * Application.Current.Host.Content.ScaleFactor / 100.0f + 0.5f)
                     );

@@ -16,6 +16,22 @@ namespace AppTests
 {
     public class CallbackTests
     {
+        // The person's answers, and the thread on which each was asked for.
+        private class Answers : StringReader
+        {
+            public readonly List<string> Threads = new List<string>();
+
+            public Answers(string answers) : base(answers)
+            {
+            }
+
+            public override string ReadLine()
+            {
+                Threads.Add(System.Threading.Thread.CurrentThread.Name);
+                return base.ReadLine();
+            }
+        }
+
         [Fact]
         public void SystemInformationGivesTheManifestVersionAndATwoLetterLanguage()
         {
@@ -59,11 +75,14 @@ namespace AppTests
             Phone.Start();
             YesNoReturn ask = WP8MessageBoxHandler.GetInstance().ShowYesNoMessageBox;
             TextReader input = Console.In;
-            Console.SetIn(new StringReader("OK\nCancel\n"));
+            Answers answers = new Answers("OK\nCancel\n");
+            Console.SetIn(answers);
             try
             {
                 Assert.True(ask("Quit", "Leave the level?"));
                 Assert.False(ask("Quit", "Leave the level?"));
+                // The game asks from its own thread; a message box may only show on the UI thread.
+                Assert.Equal(new[] { "UI", "UI" }, answers.Threads);
             }
             finally
             {
