@@ -51,7 +51,7 @@ namespace BADLAND
         public string System_GetCurrentLanguage()
         {
             // Returns a two-letter code such as "en" with no region part.
-            return Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName.ToString();
+            return Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
         }
 
         public string System_GetVersionString()
@@ -138,7 +138,7 @@ namespace BADLAND
             waitHandle.WaitOne();
             // Read after the dispatcher work completes, so the result reflects this purchaseItem
             // call.
-            return (int)purchase.GetLastPurchaseResult();
+            return purchase.GetLastPurchaseResult();
         }
 
         public bool MsgBox_YesNoReturn(string caption, string content)
@@ -375,7 +375,7 @@ namespace BADLAND
                                     m_textBox.KeyDown += new KeyEventHandler(OnKeyDown);
                                     m_textBox.KeyUp += new KeyEventHandler(OnKeyUp);
 
-                                    LayoutRoot.Children.Add((UIElement)m_textBox);
+                                    LayoutRoot.Children.Add(m_textBox);
                                 }
 
                                 m_textBox.Focus();
@@ -389,7 +389,7 @@ namespace BADLAND
                             {
                                 if (m_textBox != null)
                                 {
-                                    LayoutRoot.Children.Remove((UIElement)m_textBox);
+                                    LayoutRoot.Children.Remove(m_textBox);
                                 }
                                 // Set to null after removal so that the next KEYBOARD_SHOW builds
                                 // a new textbox with fresh handlers.
