@@ -148,7 +148,7 @@ namespace BADLAND
             bool purchase_flag = false;
             // The result reads PURCHASE_FAILED until this async method finishes, so a caller
             // polling GetLastPurchaseResult early sees failure.
-            mLastPurchaseResult = 0;
+            mLastPurchaseResult = PURCHASE_FAILED;
             try
             {
                 var license = CurrentApp.LicenseInformation.ProductLicenses[key];
