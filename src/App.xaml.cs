@@ -53,9 +53,8 @@ namespace BADLAND
 
             // The frame exists here because InitializePhoneApplication ran above; moving these
             // lines before that call would dereference a null RootFrame.
-            PhoneApplicationFrame rootFrame = (Application.Current as App).RootFrame;
-            rootFrame.Obscured    += new EventHandler<ObscuredEventArgs>(Obscured);
-            rootFrame.Unobscured  += new EventHandler(Unobscured);
+            RootFrame.Obscured    += new EventHandler<ObscuredEventArgs>(Obscured);
+            RootFrame.Unobscured  += new EventHandler(Unobscured);
         }
 
         /// <summary>
