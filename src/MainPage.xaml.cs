@@ -8,7 +8,6 @@ using System.ComponentModel;
 using Microsoft.Phone.Controls;
 using BadlandComponent;
 using Microsoft.Phone.Shell;
-using Windows.Foundation;
 using System.Windows.Input;
 using Microsoft.Phone.Tasks;
 using System.Threading;
